@@ -13,7 +13,7 @@ using System.Xml;
 using Ionic.Zip;
 using System.Text.RegularExpressions;
 using ListViewEx;
-using DRLog;
+using static DRLog;
 
 namespace PreferenceManager
 {
