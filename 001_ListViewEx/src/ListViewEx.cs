@@ -256,14 +256,13 @@ namespace ListViewEx
         public void ExpandAll()
         {
             listView.BeginUpdate();
-            // Starts at 1 because children of a row are inserted directly after it.
-            int nIndex = 1;
-            // Each pass expands the row and its whole subtree; items inserted during the loop are
-            // visited later and are already open, so Expand skips them.
+            // Each pass expands the row and its whole subtree directly after the row, wherever it
+            // stands now; items inserted during the loop, if the enumerator visits them, are
+            // already open, so Expand skips them.
             foreach (ListViewItem li in listView.Items)
             {
+                int nIndex = listView.Items.IndexOf(li) + 1;
                 Expand(li, ref nIndex);
-                nIndex++;
             }
             listView.EndUpdate();
         }
