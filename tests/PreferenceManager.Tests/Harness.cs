@@ -107,6 +107,22 @@ namespace PreferenceManager.Tests
             return target.GetType().GetMethod(method, ANY).Invoke(target, args);
         }
 
+        /// <summary>Stores the backup folder as the options do; null removes it.</summary>
+        public static void SetBackupFolder(string folder)
+        {
+            using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("Software\\RalleNia\\Preference Manager"))
+            {
+                if (folder == null)
+                {
+                    key.DeleteValue("backupDirectory", false);
+                }
+                else
+                {
+                    key.SetValue("backupDirectory", folder);
+                }
+            }
+        }
+
         public static frmMain Start()
         {
             frmMain form = new frmMain();
