@@ -5,7 +5,7 @@
  * libUser32.so, which mono loads for "User32.dll" through LD_LIBRARY_PATH.
  */
 #include <stdint.h>
-#include <string.h>
+#include <stdlib.h>
 
 #define LVM_GETHEADER 0x101F
 #define HDM_GETITEMW 0x120B
@@ -16,7 +16,6 @@
 #define GWL_WNDPROC (-4)
 #define GWL_STYLE (-16)
 #define WM_LBUTTONDOWN 0x0201
-#define MAX_HEADERS 64
 #define MAX_ITEMS 16
 
 typedef int64_t (*WNDPROC)(intptr_t hwnd, unsigned msg, int wParam, intptr_t lParam);
@@ -30,15 +29,15 @@ typedef struct {
     void *pvFilter;
 } HDITEM;
 
-typedef struct {
+typedef struct HEADER {
+    struct HEADER *next;
     intptr_t list;
     int style;
     int fmt[MAX_ITEMS];
     WNDPROC proc;
 } HEADER;
 
-static HEADER headers[MAX_HEADERS];
-static int header_count;
+static HEADER *headers;
 
 /* The header's own procedure: a click flips the check box of item 0, as the real header does. */
 static int64_t header_proc(intptr_t hwnd, unsigned msg, int wParam, intptr_t lParam)
@@ -51,23 +50,23 @@ static int64_t header_proc(intptr_t hwnd, unsigned msg, int wParam, intptr_t lPa
 
 static HEADER *find_header(intptr_t hwnd)
 {
-    for (int i = 0; i < header_count; i++)
-        if ((intptr_t)&headers[i] == hwnd)
-            return &headers[i];
+    for (HEADER *header = headers; header != NULL; header = header->next)
+        if ((intptr_t)header == hwnd)
+            return header;
     return NULL;
 }
 
 static HEADER *header_of_list(intptr_t list)
 {
-    for (int i = 0; i < header_count; i++)
-        if (headers[i].list == list)
-            return &headers[i];
-    if (header_count == MAX_HEADERS)
-        return NULL;
-    HEADER *header = &headers[header_count++];
-    memset(header, 0, sizeof *header);
+    HEADER *header;
+    for (header = headers; header != NULL; header = header->next)
+        if (header->list == list)
+            return header;
+    header = calloc(1, sizeof *header);
+    header->next = headers;
     header->list = list;
     header->proc = header_proc;
+    headers = header;
     return header;
 }
 

@@ -17,7 +17,7 @@ namespace PreferenceManager.Tests
         /// pref item with files, and each file under Files/ at its path without the drive and with
         /// the profile folder named "user".
         /// </summary>
-        static string WindowsBackup(string path)
+        internal static string WindowsBackup(string path)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             using (ZipFile zip = new ZipFile())
