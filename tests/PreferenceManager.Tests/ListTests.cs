@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using ListViewEx;
 using Xunit;
 
@@ -68,16 +69,16 @@ namespace PreferenceManager.Tests
                     Ui.ClickArrow(backup, 0);
                     Ui.ClickArrow(backup, 1);
                     Ui.ClickCheckBox(backup, 2);
-                    Assert.Equal(new[] { -1, -1, 0, 1 }, Ticks(backup).AsSpanPrefix(4));
+                    Assert.Equal(new[] { -1, -1, 0, 1 }, Ticks(backup).Take(4));
                     Assert.Equal(-1, ((DRApp)Ui.Row(backup, 0).UserData).IsChecked());
                     Assert.Equal(0, ((DRPrefItem)Ui.Row(backup, 2).UserData).IsChecked());
 
                     Ui.ClickCheckBox(backup, 0);
-                    Assert.Equal(new[] { 1, 1, 1, 1 }, Ticks(backup).AsSpanPrefix(4));
+                    Assert.Equal(new[] { 1, 1, 1, 1 }, Ticks(backup).Take(4));
                     Assert.Equal(1, ((DRPrefItem)Ui.Row(backup, 2).UserData).IsChecked());
 
                     Ui.ClickCheckBox(backup, 0);
-                    Assert.Equal(new[] { 0, 0, 0, 0 }, Ticks(backup).AsSpanPrefix(4));
+                    Assert.Equal(new[] { 0, 0, 0, 0 }, Ticks(backup).Take(4));
                     Assert.Equal(0, ((DRApp)Ui.Row(backup, 0).UserData).IsChecked());
                 }
             }
@@ -121,14 +122,6 @@ namespace PreferenceManager.Tests
                     Assert.All(Ticks(backup), tick => Assert.Equal(0, tick));
                 }
             }
-        }
-    }
-
-    static class ArrayPrefix
-    {
-        public static int[] AsSpanPrefix(this int[] values, int count)
-        {
-            return new List<int>(values).GetRange(0, count).ToArray();
         }
     }
 }
