@@ -13,9 +13,9 @@ namespace PreferenceManager.Tests
         const string ROAMING = "Files/Users/user/AppData/Roaming/Adobe/Premiere Pro/13.0/";
 
         /// <summary>
-        /// A backup as the program writes it on Windows: a key and array in Settings.xml for each
-        /// pref item with files, and each file under Files/ at its path without the drive and with
-        /// the profile folder named "user".
+        /// A backup as the program writes it: a key and array in Settings.xml for each pref item
+        /// with files, and each file under Files/ at its path without the drive and with the
+        /// profile folder named "user".
         /// </summary>
         internal static string WindowsBackup(string path)
         {
@@ -40,6 +40,22 @@ namespace PreferenceManager.Tests
             typeof(ListView).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list.listView, new object[] { edit });
         }
 
+        /// <summary>Clears After Effects on the Backup tab and backs the rest up as "mine".</summary>
+        static void BackUpAllButAfterEffects(frmMain form)
+        {
+            Ui.ClickCheckBox(Ui.List(form, 1), 3);
+            Action<Form> name = f =>
+            {
+                Ui.Get<TextBox>(f, "textBoxbackupName").Text = "mine";
+                Ui.Get<Button>(f, "buttonBackup").PerformClick();
+            };
+            using (Dialogs dialogs = new Dialogs(name, Dialogs.Answer(DialogResult.OK)))
+            {
+                Press(form);
+                Assert.Equal(new[] { "Backup Name", "Backup successful." }, dialogs.Shown);
+            }
+        }
+
         [Fact]
         public void BackupZipsTheTickedItemsAndSelectsTheNewBackup()
         {
@@ -49,17 +65,7 @@ namespace PreferenceManager.Tests
                 home.AddFile("Adobe/After Effects/16.0/Adobe After Effects 16.0 Prefs");
                 using (frmMain form = Ui.Start())
                 {
-                    Ui.ClickCheckBox(Ui.List(form, 1), 3);
-                    Action<Form> name = f =>
-                    {
-                        Ui.Get<TextBox>(f, "textBoxbackupName").Text = "mine";
-                        Ui.Get<Button>(f, "buttonBackup").PerformClick();
-                    };
-                    using (Dialogs dialogs = new Dialogs(name, Dialogs.Answer(DialogResult.OK)))
-                    {
-                        Press(form);
-                        Assert.Equal(new[] { "Backup Name", "Backup successful." }, dialogs.Shown);
-                    }
+                    BackUpAllButAfterEffects(form);
                     Assert.Equal(2, Ui.Get<TabControl>(form, "tabControlMain").SelectedIndex);
                     Assert.Equal("mine", Ui.Get<ListViewEx.ListViewEx>(form, "listViewExRestoreItems").listView.SelectedItems[0].Text);
                 }
@@ -68,7 +74,7 @@ namespace PreferenceManager.Tests
                     string settings = new StreamReader(zip["Settings.xml"].OpenReader()).ReadToEnd();
                     Assert.Contains("<key>Adobe Premiere Pro</key><array><string>Preferences</string></array>", settings);
                     Assert.DoesNotContain("After Effects", settings);
-                    Assert.Equal(3000, zip["Files/Adobe/Premiere Pro/13.0/Adobe Premiere Pro Prefs"].UncompressedSize);
+                    Assert.Equal(3000, zip[ROAMING + "Adobe Premiere Pro Prefs"].UncompressedSize);
                 }
             }
         }
@@ -96,16 +102,32 @@ namespace PreferenceManager.Tests
         }
 
         [Fact]
-        public void RestoreWritesBackTheTickedItemsOfTheSelectedBackup()
+        public void RestoreWritesBackTheTickedItemsOfABackupMadeHere()
         {
             using (TestHome home = new TestHome())
             {
-                WindowsBackup(home.Backups + "/win.pmc");
+                string prefs = home.AddFile("Adobe/Premiere Pro/13.0/Adobe Premiere Pro Prefs");
+                byte[] content = new byte[3000];
+                new Random(7).NextBytes(content);
+                File.WriteAllBytes(prefs, content);
+                string columns = home.AddFile("Adobe/Premiere Pro/13.0/Media Browser Column Settings");
                 using (frmMain form = Ui.Start())
                 {
+                    BackUpAllButAfterEffects(form);
+                    Ui.List(form, 0);
+                    using (Dialogs dialogs = new Dialogs(Dialogs.Answer(DialogResult.Yes), Dialogs.Answer(DialogResult.OK)))
+                    {
+                        Press(form);
+                        Assert.Equal("Preferences were trashed successfully.", dialogs.Shown[1]);
+                    }
+                    Assert.False(File.Exists(prefs));
+
                     ListViewEx.ListViewEx restore = Ui.List(form, 2);
                     Ui.ClickArrow(restore, 0);
-                    Ui.ClickCheckBox(restore, 2);
+                    Ui.ClickArrow(restore, 1);
+                    Assert.Equal("2 KB", restore.listView.Items[2].SubItems[2].Text);
+                    Ui.ClickCheckBox(restore, 3);
+                    File.Delete(columns);
                     restore.listView.Items[0].Selected = true;
                     using (Dialogs dialogs = new Dialogs(Dialogs.Answer(DialogResult.Yes), Dialogs.Answer(DialogResult.OK)))
                     {
@@ -113,8 +135,8 @@ namespace PreferenceManager.Tests
                         Assert.Equal(new[] { "Are you sure you wish to restore this backup?", "The backup was successfully restored." }, dialogs.Shown);
                     }
                 }
-                Assert.Equal(2048, new FileInfo(home.AppData + "/Adobe/Premiere Pro/13.0/Adobe Premiere Pro Prefs").Length);
-                Assert.False(File.Exists(home.AppData + "/Adobe/Premiere Pro/13.0/Media Browser Column Settings"));
+                Assert.Equal(content, File.ReadAllBytes(prefs));
+                Assert.False(File.Exists(columns));
             }
         }
 
@@ -175,17 +197,11 @@ namespace PreferenceManager.Tests
             }
         }
 
-        /// <summary>
-        /// The default backup folder's name is written with backslashes, which mono keeps in the
-        /// imported path but not in the listed one, so the backup is then not found by its path;
-        /// a folder chosen in the options has none.
-        /// </summary>
         [Fact]
         public void OpeningAPmcImportsItAndRestoresItOnYes()
         {
             using (TestHome home = new TestHome())
             {
-                Ui.SetBackupFolder(home.Profile + "/Backups");
                 string opened = WindowsBackup(home.Profile + "/Downloads/win.pmc");
                 using (Dialogs dialogs = new Dialogs(Dialogs.Answer(DialogResult.Yes), Dialogs.Answer(DialogResult.OK)))
                 using (frmMain form = new frmMain())
@@ -195,8 +211,7 @@ namespace PreferenceManager.Tests
                     Assert.Equal(new[] { "Would you like to restore the backup 'win'?", "The backup was successfully restored." }, dialogs.Shown);
                     Assert.Equal(2, Ui.Get<TabControl>(form, "tabControlMain").SelectedIndex);
                 }
-                Ui.SetBackupFolder(null);
-                Assert.True(File.Exists(home.Profile + "/Backups/win.pmc"));
+                Assert.True(File.Exists(home.Backups + "/win.pmc"));
                 Assert.True(File.Exists(home.AppData + "/Adobe/Premiere Pro/13.0/Adobe Premiere Pro Prefs"));
             }
         }

@@ -1050,12 +1050,12 @@ namespace PreferenceManager
 				// account can be restored into another.
 				newFilename = filename.Replace (userDir, backupUserDir);
 				
-				string[] filenameParts = newFilename.Split (@"\".ToCharArray());
+				string[] filenameParts = newFilename.Split (@"\/".ToCharArray());
 				
 				tempDir += @"\Files";
 				
-				// Starts at 1 to drop the drive segment ("C:") and stops before the last part,
-				// which is the file name; each folder is created in turn under "Files".
+				// Starts at 1 to drop the drive segment ("C:", or the empty part before a leading "/") and
+				// stops before the last part, which is the file name; each folder is created in turn under "Files".
 				for (int i = 1; i < filenameParts.Length - 1; ++i)
 				{
 					tempDir += @"\";
@@ -2111,7 +2111,7 @@ namespace PreferenceManager
 						if (MessageBox.Show (string.Format ("Would you like to restore the backup '{0}'?", Path.GetFileNameWithoutExtension (openedFile)), "Preference Manager", MessageBoxButtons.YesNo) == DialogResult.Yes) {
 							Log.Append ("User confirmed restore - switching to Restore pane");
 							tabControlMain.SelectedIndex = 2;
-							DRBackup restoredBackup = backupWithFilename (backupDir);
+							DRBackup restoredBackup = backupWithFilename (new FileInfo (backupDir).FullName);
 							if (restoredBackup != null) {
 								numberOfItems = 0;
 								if (RestoreSelectedItems (restoredBackup, out numberOfItems))
