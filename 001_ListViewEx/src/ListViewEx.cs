@@ -141,6 +141,10 @@ namespace ListViewEx
         /// icon and text are not painted so the edit box is not drawn over.
         /// </summary>
         private int indexOfEditingItem = -1;
+        /// <summary>
+        /// Row and sub-item text is drawn with this one font, kept for the control's lifetime.
+        /// </summary>
+        private Font textFont = new Font("Arial", 10f);
         #endregion
 
         /// <summary>
@@ -437,14 +441,19 @@ namespace ListViewEx
                     }
 
 
-                    defWndProc = Win32.GetWindowLong(hHeader, Win32.GWL_WNDPROC);
-                    oldWndowProc = Marshal.GetDelegateForFunctionPointer((IntPtr)defWndProc, typeof(WindowProcDelegate)) as WindowProcDelegate;
-                    // The delegate is kept in a field so the garbage collector does not collect it
-                    // while native code still calls through its pointer.
-                    newWndowProc = new WindowProcDelegate(WindowProc);
+                    // The header is subclassed once: on a later assignment its procedure is
+                    // already WindowProc, which must not become its own previous procedure.
+                    if (newWndowProc == null)
+                    {
+                        defWndProc = Win32.GetWindowLong(hHeader, Win32.GWL_WNDPROC);
+                        oldWndowProc = Marshal.GetDelegateForFunctionPointer((IntPtr)defWndProc, typeof(WindowProcDelegate)) as WindowProcDelegate;
+                        // The delegate is kept in a field so the garbage collector does not collect
+                        // it while native code still calls through its pointer.
+                        newWndowProc = new WindowProcDelegate(WindowProc);
 
-                    IntPtr newWndProcPtr = Marshal.GetFunctionPointerForDelegate(newWndowProc);
-                    Win32.SetWindowLong(hHeader, Win32.GWL_WNDPROC, newWndProcPtr);
+                        IntPtr newWndProcPtr = Marshal.GetFunctionPointerForDelegate(newWndowProc);
+                        Win32.SetWindowLong(hHeader, Win32.GWL_WNDPROC, newWndProcPtr);
+                    }
                 }
             }
         }
@@ -664,7 +673,7 @@ namespace ListViewEx
 
                 if (indexOfEditingItem != item.Index)
                 {
-                    e.Graphics.DrawString(e.Item.Text, new Font("Arial", 10f), TextBrush, TextRectangle);
+                    e.Graphics.DrawString(e.Item.Text, textFont, TextBrush, TextRectangle);
                 }
 
                 // 先获得本节点的样式，然后在按照该样式来绘制子项
@@ -675,7 +684,7 @@ namespace ListViewEx
                     {
                         if (nIndex != 0)
                         {
-                            e.Graphics.DrawString(e.Item.SubItems[nIndex].Text, new Font("Arial", 10f), TextBrush, e.Item.SubItems[nIndex].Bounds);
+                            e.Graphics.DrawString(e.Item.SubItems[nIndex].Text, textFont, TextBrush, e.Item.SubItems[nIndex].Bounds);
                         }
                         nIndex++;
                     }
@@ -711,10 +720,8 @@ namespace ListViewEx
                 // 设置复选框
                 if (GongPai.GroupDisplayCheckBox)
                 {
-                    // This click box starts CHECKBOX_WIDTH in, while drawing puts the checkbox one
-                    // row height in; the two line up only when the row height equals
-                    // CHECKBOX_WIDTH.
-                    Rectangle CheckBoxRec = new Rectangle(info.Item.Bounds.X + CHECKBOX_WIDTH + SHIFT_LEFT_FACTOR * GongPai.TreeColumnOrder, info.Item.Bounds.Y, info.Item.Bounds.Height, info.Item.Bounds.Height);
+                    // The click box starts one row height in, where drawing puts the checkbox.
+                    Rectangle CheckBoxRec = new Rectangle(info.Item.Bounds.X + info.Item.Bounds.Height + SHIFT_LEFT_FACTOR * GongPai.TreeColumnOrder, info.Item.Bounds.Y, info.Item.Bounds.Height, info.Item.Bounds.Height);
                     if (CheckBoxRec.Contains(e.Location))
                     {
                         // Clicking a checked box clears it; clicking an unchecked or mixed box
@@ -736,10 +743,9 @@ namespace ListViewEx
                             // have no child rows.
                             if (!GongPai.Collapsed)
                             {
-                                // The range covers only the direct-child count after the row;
-                                // nested open rows are reached through the recursion in
-                                // propagateSelectionForChild.
-                                propagateSelectionForChild(item.Index + 1, item.Index + GongPai.NumberOfChilds, GongPai.Checked);
+                                // The range covers every row below this one, open grandchildren
+                                // included; propagateSelectionForChild steps from child to child.
+                                propagateSelectionForChild(item.Index + 1, item.Index + WholeChildNodes(item.Index), GongPai.Checked);
                             }
                         }
                         // A click on the checkbox does not also toggle expansion.
@@ -849,14 +855,14 @@ namespace ListViewEx
         }
 
         /// <summary>
-        /// Start and end are inclusive list indexes. A child without a visible checkbox, or with no
-        /// setter, is skipped along with its own children.
+        /// Start and end are inclusive list indexes covering a node's whole block of rows. A child
+        /// without a visible checkbox, or with no setter, is skipped along with its own children.
         /// </summary>
         private void propagateSelectionForChild(int start, int end, int Checked)
         {
-            // Positions here count direct children only, so with an open child the indexes also
-            // cover its descendants.
-            for (int i = start; i <= end; i++)
+            // Each pass handles one direct child and then steps past that child's own rows, which
+            // the recursion below has handled or skipped.
+            for (int i = start; i <= end; i += 1 + WholeChildNodes(i))
             {
                 ListViewItem childItem = listView.Items[i];
                 ListViewExGroup childGw = (ListViewExGroup)childItem.Tag;
@@ -875,7 +881,7 @@ namespace ListViewEx
 
                     if (childGw.NumberOfChilds > 0 && !childGw.Collapsed)
                     {
-                        propagateSelectionForChild(childItem.Index + 1, childItem.Index + childGw.NumberOfChilds, Checked);
+                        propagateSelectionForChild(childItem.Index + 1, childItem.Index + WholeChildNodes(childItem.Index), Checked);
                     }
                 }
             }

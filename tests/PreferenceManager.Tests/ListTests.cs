@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using ListViewEx;
 using Xunit;
 
@@ -85,8 +87,41 @@ namespace PreferenceManager.Tests
         }
 
         /// <summary>
+        /// The list control on its own, with a tree whose first child is open: a tick on the root
+        /// reaches the children after that child's rows too.
+        /// </summary>
+        [Fact]
+        public void TickingARowReachesTheChildrenAfterAnOpenFirstChild()
+        {
+            Dictionary<object, string[]> tree = new Dictionary<object, string[]> { { "root", new[] { "a", "b" } }, { "a", new[] { "a1", "a2" } } };
+            using (Form host = new Form())
+            {
+                ListViewEx.ListViewEx list = new ListViewEx.ListViewEx { Dock = DockStyle.Fill };
+                host.Controls.Add(list);
+                list.ListViewExImageList = new ImageList();
+                list.ListViewExImageList.Images.Add(new System.Drawing.Bitmap(16, 16));
+                list.textGetterDelegate = node => (string)node;
+                list.iconGetterDelegate = node => 0;
+                list.checkBoxDisplayGetterDelegate = node => true;
+                list.checkBoxStateGetterDelegate = node => 0;
+                list.checkBoxStateSetterDelegate = delegate { };
+                list.haveChildGetterDelegate = node => tree.ContainsKey(node);
+                list.childGetterDelegate = node => tree.ContainsKey(node) ? new ArrayList(tree[node]) : null;
+                list.ListViewExColumnCollection = new List<ColumnHeader> { new ColumnHeader { Width = 300 } };
+                list.ListViewExRootCollection = new ArrayList { "root" };
+                host.Show();
+                Ui.ClickArrow(list, 0);
+                Ui.ClickArrow(list, 1);
+                Assert.Equal(new[] { "root", "a", "a1", "a2", "b" }, Ui.Titles(list));
+                Ui.ClickCheckBox(list, 0);
+                Assert.Equal(new[] { 1, 1, 1, 1, 1 }, Ticks(list));
+            }
+        }
+
+        /// <summary>
         /// Windows hands a click on the header's check box to the header's window procedure, which
-        /// ListViewEx replaces; the user32 stand-in does the same for a sent WM_LBUTTONDOWN.
+        /// ListViewEx replaces; the user32 stand-in does the same for a sent WM_LBUTTONDOWN. The
+        /// columns are assigned a second time first, which must not replace it again.
         /// </summary>
         [Fact]
         public void SelectAllOpensEveryRowUnderItsParentAndTicksThenClearsThem()
@@ -98,6 +133,7 @@ namespace PreferenceManager.Tests
                 {
                     ListViewEx.ListViewEx backup = Ui.List(form, 1);
                     Ui.ClickCheckBox(backup, 2);
+                    backup.ListViewExColumnCollection = backup.ListViewExColumnCollection;
                     IntPtr header = Win32.SendMessage(backup.listView.Handle, Win32.LVM_GETHEADER, IntPtr.Zero, IntPtr.Zero);
 
                     Win32.SendMessage(header, Win32.WM_LBUTTONDOWN, IntPtr.Zero, (IntPtr)((5 << 16) | 5));
@@ -109,7 +145,7 @@ namespace PreferenceManager.Tests
                         Assert.Equal(1, row.UserData is DRApp ? ((DRApp)row.UserData).IsChecked() : ((DRPrefItem)row.UserData).IsChecked());
                         if (row.Parent != null)
                         {
-                            int parent = ((System.Windows.Forms.ListViewItem)row.Parent).Index;
+                            int parent = ((ListViewItem)row.Parent).Index;
                             Assert.Same(Ui.Row(backup, parent).UserData, ((DRPrefItem)row.UserData).GetParent());
                             for (int between = parent + 1; between < i; between++)
                             {
