@@ -282,7 +282,7 @@ class DRPrefItem
 			{
 				string userDirPath = SymphonyUserDirList[index];
 				string userName = Path.GetFileName(userDirPath);
-				prefItem = new DRPrefItem(userName, 0, "avidUser" + userName, (int)1);
+				prefItem = new DRPrefItem(userName, 0, "symphonyUser" + userName, (int)1);
 				string settingsPath1 = userDirPath + @"\" + userName + " Settings.avs";
 				prefItem.filePathArray.Add(settingsPath1);
 				string settingsPath2 = userDirPath + @"\" + userName + " Settings.xml";

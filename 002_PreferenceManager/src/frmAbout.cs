@@ -112,12 +112,12 @@ public class frmAbout : System.Windows.Forms.Form
 		{
 			lib = Assembly.GetExecutingAssembly();
 			// Returns null when no resource has exactly this name, and the picture is then left
-			// empty.
-			iconStream = lib.GetManifestResourceStream("app.ico");
+			// empty. The stream and the icon are released once the bitmap is made from them.
+			using (iconStream = lib.GetManifestResourceStream("app.ico"))
 			if (iconStream != null)
 			{
 				// Asks for the 48x48 image to match picIcon's size.
-				appIcon = new Icon(iconStream, 48, 48);
+				using (appIcon = new Icon(iconStream, 48, 48))
 				if (appIcon != null)
 				{
 					appIconBmap = appIcon.ToBitmap();

@@ -13,16 +13,16 @@ namespace PreferenceManager.Tests
         const string ROAMING = "Files/Users/user/AppData/Roaming/Adobe/Premiere Pro/13.0/";
 
         /// <summary>
-        /// A backup as the program writes it: a key and array in Settings.xml for each pref item
-        /// with files, and each file under Files/ at its path without the drive and with the
-        /// profile folder named "user".
+        /// A backup as the program writes it: a key and array in Settings.xml for each app with
+        /// files, a string in it for each such pref item, and each file under Files/ at its path
+        /// without the drive and with the profile folder named "user".
         /// </summary>
         internal static string WindowsBackup(string path)
         {
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             using (ZipFile zip = new ZipFile())
             {
-                zip.AddEntry("Settings.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><dict><key>Adobe Premiere Pro</key><array><string>Preferences</string></array><key>Adobe Premiere Pro</key><array><string>Column Settings</string></array></dict>");
+                zip.AddEntry("Settings.xml", "<?xml version=\"1.0\" encoding=\"utf-8\"?><dict><key>Adobe Premiere Pro</key><array><string>Preferences</string><string>Column Settings</string></array></dict>");
                 zip.AddEntry(ROAMING + "Adobe Premiere Pro Prefs", new byte[2048]);
                 zip.AddEntry(ROAMING + "Media Browser Column Settings", new byte[2048]);
                 zip.Save(path);
@@ -92,11 +92,13 @@ namespace PreferenceManager.Tests
                     ListViewEx.ListViewEx restore = Ui.List(form, 2);
                     Ui.ClickArrow(restore, 0);
                     Ui.ClickArrow(restore, 1);
-                    Assert.Equal(new[] { "win", "Adobe Premiere Pro", "Preferences", "Adobe Premiere Pro" }, Ui.Titles(restore));
+                    Assert.Equal(new[] { "win", "Adobe Premiere Pro", "Preferences", "Column Settings" }, Ui.Titles(restore));
                     ListViewItem.ListViewSubItemCollection row = restore.listView.Items[0].SubItems;
                     Assert.Equal(new[] { File.GetLastWriteTime(backup).Date.ToLongDateString(), "4 KB" }, new[] { row[1].Text, row[2].Text });
                     row = restore.listView.Items[2].SubItems;
                     Assert.Equal(new[] { DateTime.Now.Date.ToLongDateString(), "2 KB" }, new[] { row[1].Text, row[2].Text });
+                    form.reloadBackupPath();
+                    File.Open(backup, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Close();
                 }
             }
         }
@@ -121,6 +123,7 @@ namespace PreferenceManager.Tests
                         Assert.Equal("Preferences were trashed successfully.", dialogs.Shown[1]);
                     }
                     Assert.False(File.Exists(prefs));
+                    File.WriteAllBytes(prefs, new byte[5000]);
 
                     ListViewEx.ListViewEx restore = Ui.List(form, 2);
                     Ui.ClickArrow(restore, 0);
@@ -129,6 +132,12 @@ namespace PreferenceManager.Tests
                     Ui.ClickCheckBox(restore, 3);
                     File.Delete(columns);
                     restore.listView.Items[0].Selected = true;
+                    using (File.Open(prefs, FileMode.Open, FileAccess.Read, FileShare.None))
+                    using (Dialogs dialogs = new Dialogs(Dialogs.Answer(DialogResult.Yes), Dialogs.Answer(DialogResult.OK)))
+                    {
+                        Press(form);
+                        Assert.Equal("Restore failed. Please try again.", dialogs.Shown[1]);
+                    }
                     using (Dialogs dialogs = new Dialogs(Dialogs.Answer(DialogResult.Yes), Dialogs.Answer(DialogResult.OK)))
                     {
                         Press(form);
@@ -137,6 +146,36 @@ namespace PreferenceManager.Tests
                 }
                 Assert.Equal(content, File.ReadAllBytes(prefs));
                 Assert.False(File.Exists(columns));
+            }
+        }
+
+        [Fact]
+        public void RestoreFromAUserRowAsksToRestoreItsBackup()
+        {
+            using (TestHome home = new TestHome())
+            {
+                ListTests.AddAvidUsers(home, "alice");
+                Directory.CreateDirectory(home.Backups);
+                using (ZipFile zip = new ZipFile())
+                {
+                    zip.AddEntry("Settings.xml", "<dict><key>Avid Media Composer</key><array><string>Preferences</string></array></dict>");
+                    zip.AddEntry("Files/Users/Public/Documents/Avid Media Composer/Avid Users/alice/alice Settings.avs", new byte[10]);
+                    zip.Save(home.Backups + "/avid.pmc");
+                }
+                using (frmMain form = Ui.Start())
+                {
+                    ListViewEx.ListViewEx restore = Ui.List(form, 2);
+                    Ui.ClickArrow(restore, 0);
+                    Ui.ClickArrow(restore, 1);
+                    Ui.ClickArrow(restore, 2);
+                    Assert.Equal("alice", restore.listView.Items[3].Text);
+                    restore.listView.Items[3].Selected = true;
+                    using (Dialogs dialogs = new Dialogs(Dialogs.Answer(DialogResult.No)))
+                    {
+                        Press(form);
+                        Assert.Equal(new[] { "Are you sure you wish to restore this backup?" }, dialogs.Shown);
+                    }
+                }
             }
         }
 

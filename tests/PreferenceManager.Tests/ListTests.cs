@@ -16,7 +16,7 @@ namespace PreferenceManager.Tests
         /// looks for the relative folder "Avid Media Composer\Avid Users" in the current folder;
         /// mono does not map a relative backslash path, so the folder's name holds the backslash.
         /// </summary>
-        static void AddAvidUsers(TestHome home, params string[] users)
+        internal static void AddAvidUsers(TestHome home, params string[] users)
         {
             Environment.CurrentDirectory = home.Profile;
             foreach (string user in users)
@@ -41,8 +41,11 @@ namespace PreferenceManager.Tests
             using (TestHome home = new TestHome())
             {
                 AddAvidUsers(home, "alice");
+                Directory.CreateDirectory(@"Avid Symphony\Avid Users/alice");
                 using (frmMain form = Ui.Start())
                 {
+                    DRPrefItem symphonyPrefs = (DRPrefItem)((DRApp)Ui.Get<ArrayList>(form, "DRTrashAppList")[1]).GetPrefItems()[0];
+                    Assert.Equal("symphonyUseralice", ((DRPrefItem)symphonyPrefs.GetSymphonyUsers()[0]).GetID());
                     ListViewEx.ListViewEx trash = Ui.List(form, 0);
                     Ui.ClickArrow(trash, 0);
                     Assert.Equal(new[] { "Avid Media Composer", "alice", "Avid Symphony" }, Ui.Titles(trash).GetRange(0, 3));

@@ -737,7 +737,10 @@ namespace PreferenceManager
 					}
 					else if (userData.GetType() == typeof (DRPrefItem))
 					{
-						restoredBackup = ((DRApp)((DRPrefItem)userData).GetParent ()).GetBackup ();
+						// A user row's parent is its pref item, whose parent is the app.
+						while (userData is DRPrefItem)
+							userData = ((DRPrefItem)userData).GetParent ();
+						restoredBackup = ((DRApp)userData).GetBackup ();
 					}
 					else if (userData.GetType() == typeof (DRBackup))
 					{
@@ -1095,7 +1098,8 @@ namespace PreferenceManager
 			string []separators = new string [1];
 			separators [0] = "/";
 			
-			foreach (ZipEntry zipEntry in new ZipFile (zipfilename).Entries)
+			using (ZipFile zip = new ZipFile (zipfilename))
+			foreach (ZipEntry zipEntry in zip.Entries)
 			{
 				// Only entries under the users folder count; the first path segment after it is
 				// the user name, and each name is added once.
@@ -1139,7 +1143,8 @@ namespace PreferenceManager
 				regexPattern = new Regex(WildcardToRegex("Files/" + filename));
 			}						
 			
-			foreach (ZipEntry zipEntry in new ZipFile (zipfilename).Entries)
+			using (ZipFile zip = new ZipFile (zipfilename))
+			foreach (ZipEntry zipEntry in zip.Entries)
 			{
 				System.Diagnostics.Debug.WriteLine (zipEntry.FileName);
 				if (regexPattern != null)
@@ -1212,9 +1217,11 @@ namespace PreferenceManager
 						}
 					}
 					
-					FileStream fileStream = new System.IO.FileStream (newname, FileMode.OpenOrCreate, FileAccess.Write);
-					zipEntry.Extract (fileStream);
-					fileStream.Close ();
+					// MatchingFilesInZip has closed its archive, so the entry is read from one
+					// opened and closed here.
+					using (ZipFile zip = new ZipFile (zipfilename))
+					using (FileStream fileStream = new System.IO.FileStream (newname, FileMode.Create, FileAccess.Write))
+					zip [zipEntry.FileName].Extract (fileStream);
 				}
 			}
 			catch (Exception e) {
@@ -1387,16 +1394,15 @@ namespace PreferenceManager
 									tempXMLFile.WriteElementString ("string", prefItem.GetTitle());
 								}
 							}
-							
-							// This closes the array after each pref item and clears the flag, so
-							// the next pref item with files opens a new "key"/"array" pair for the
-							// same app.
-							if (bHaveFilesInAppToBackup)
-							{
-								tempXMLFile.WriteEndElement();
-								bHaveFilesInAppToBackup = false;
-							}
 						} /* finished iterating through pref item */
+						
+						// The array is closed once the app's pref items are done, so every pref
+						// item with files is listed under one "key"/"array" pair for the app.
+						if (bHaveFilesInAppToBackup)
+						{
+							tempXMLFile.WriteEndElement();
+							bHaveFilesInAppToBackup = false;
+						}
 					}
 				} /* finished iterating through app */
           			
@@ -1439,6 +1445,8 @@ namespace PreferenceManager
 			catch (Exception exception)
 			{
 				Log.Append (string.Format ("Exception backing up items - {0}", exception.Message));
+				if (tempXMLFile != null)
+					tempXMLFile.Close ();
 				return false;
 			}
 			
@@ -1515,6 +1523,8 @@ namespace PreferenceManager
 			Log.Append(string.Format("Restoring backup {0}...", bkup.GetTitle()));
 		
 			numberOfitemsRestored = 0;
+			// A file that could not be written makes the restore report failure.
+			bool bRestoreFailed = false;
 			
 			/* Restore selected files for preference */
 			foreach (DRApp app in bkup.GetApps())
@@ -1537,6 +1547,10 @@ namespace PreferenceManager
 											{
 												++numberOfitemsRestored;
 											}
+											else
+											{
+												bRestoreFailed = true;
+											}
 										}
 									}
 								}
@@ -1552,6 +1566,10 @@ namespace PreferenceManager
 												{
 													++numberOfitemsRestored;
 												}
+												else
+												{
+													bRestoreFailed = true;
+												}
 											}
 										}
 									}
@@ -1564,6 +1582,10 @@ namespace PreferenceManager
 								if (RestoreFile (bkup.GetPath(), filename))
 								{
 									++numberOfitemsRestored;
+								}
+								else
+								{
+									bRestoreFailed = true;
 								}
 							}
 						}						
@@ -1578,7 +1600,7 @@ namespace PreferenceManager
 				DeleteFolder(folderToKill);
 			}
 			
-			return true;
+			return !bRestoreFailed;
 		}
 		
 		private bool ReadPreferenceBackupDirectory ()
@@ -1645,7 +1667,8 @@ namespace PreferenceManager
 					
 					tempFile = "";
                                
-					foreach (ZipEntry entry in new ZipFile (bkup.GetPath()).Entries)
+					using (ZipFile zip = new ZipFile (bkup.GetPath()))
+					foreach (ZipEntry entry in zip.Entries)
 					{
 						if (0 == String.Compare (entry.FileName, PREFERENCE_MANAGER_BACKUP_SETTINGS_FILENAME, true))
 						{							
@@ -1727,6 +1750,8 @@ namespace PreferenceManager
 				FindAppsAndPrefsDateAndSize ();
 			} catch (Exception exception) {
 				Log.Append (string.Format ("Exception finding applications in backup - {0}", exception.Message));
+				if (reader != null)
+					reader.Close ();
 				return false;
 			}			
 			
@@ -1966,12 +1991,17 @@ namespace PreferenceManager
 				}
 
 				logsZip.Save(destFile);
+			} catch (Exception exception) {
+				Log.Append (string.Format ("Exception gathering logs - {0}", exception.Message));
 			} finally {
 				if (logsZip != null) {
+					// Disposing the zip leaves the log streams open when saving stopped early.
+					foreach (ZipEntry entry in logsZip.Entries)
+						entry.InputStream.Close ();
 					logsZip.Dispose ();
 				}
-				// Success is judged by whether the zip file exists, so an exception is still
-				// followed by a message before it propagates.
+				// Success is judged by whether the zip file exists, so a failure that was caught
+				// above is also followed by a message.
 				if (System.IO.File.Exists (destFile)) {
 					MessageBox.Show ("Logs were successfully placed on your Desktop.", "Preference Manager");
 				} else {
