@@ -15,7 +15,7 @@ test: build
 	HOME=$(TEST_HOME) $(WITH_STUBS) xvfb-run -a dotnet test --no-build tests/PreferenceManager.Tests
 
 run: build
-	$(WITH_STUBS) xvfb-run -a mono "002_PreferenceManager/bin/Debug/net48/Preference Manager.exe" $(if $(PMC),"$(PMC)")
+	$(WITH_STUBS) xvfb-run -a mono "PreferenceManager/bin/Debug/net48/Preference Manager.exe" $(if $(PMC),"$(PMC)")
 
 appcast:
 	python3 -m http.server 8731 --bind 127.0.0.1 --directory stubs/appcast
