@@ -103,9 +103,9 @@ namespace ListViewEx
         private delegate long WindowProcDelegate(IntPtr hwnd, uint uMsg, int wParam, IntPtr lParam);
 
         // 原列头指针
-        private WindowProcDelegate oldWndowProc;
+        private WindowProcDelegate oldWindowProc;
         // 新列头指针
-        private WindowProcDelegate newWndowProc;
+        private WindowProcDelegate newWindowProc;
 
         /// <summary>
         /// Icons drawn beside each row's text are taken from this list by GroupIconIndex; it must
@@ -174,26 +174,26 @@ namespace ListViewEx
         {
             // Rows without a ListViewExGroup in Tag are skipped; any row added through this
             // control carries one.
-            ListViewExGroup currentGongPai = (ListViewExGroup)currentItem.Tag;
-            if (currentGongPai != null )
+            ListViewExGroup currentGroup = (ListViewExGroup)currentItem.Tag;
+            if (currentGroup != null )
             {
                 // Only a collapsed node is expanded; an already open node keeps its children in
                 // place and is not expanded again.
-                if (currentGongPai.Collapsed && haveChildGetterDelegate != null)
+                if (currentGroup.Collapsed && haveChildGetterDelegate != null)
                 {
                     // A node that reports no children stays collapsed, so later clicks ask the
                     // callback again.
-                    currentGongPai.Collapsed = !haveChildGetterDelegate(currentGongPai.UserData);
-                    if (childGetterDelegate != null && !currentGongPai.Collapsed)
+                    currentGroup.Collapsed = !haveChildGetterDelegate(currentGroup.UserData);
+                    if (childGetterDelegate != null && !currentGroup.Collapsed)
                     {
-                        ArrayList childs = childGetterDelegate(currentGongPai.UserData);
+                        ArrayList childs = childGetterDelegate(currentGroup.UserData);
                         if (childs == null)
                         {
                             return;
                         }
                         // NumberOfChilds counts direct children only; WholeChildNodes walks it
                         // recursively to find the full block of rows under a node when collapsing.
-                        currentGongPai.NumberOfChilds = childs.Count;
+                        currentGroup.NumberOfChilds = childs.Count;
                         
                         foreach (Object o in childs)
                         {
@@ -201,7 +201,7 @@ namespace ListViewEx
                             g.UserData = o;
                             g.Collapsed = true;
                             // Depth is one more than the parent's; drawing indents by this depth.
-                            g.TreeColumnOrder = currentGongPai.TreeColumnOrder + 1;
+                            g.TreeColumnOrder = currentGroup.TreeColumnOrder + 1;
                             g.NumberOfChilds = 0;
                             // Parent holds the parent row, not the data object, so
                             // UpdateParentCheckStatusForItem can walk up through row Tags.
@@ -230,7 +230,6 @@ namespace ListViewEx
                             li.Tag = g;
                             if (textSubItemGetterDelegate != null)
                             {
-                                string text = "";
                                 int i=0;
                                 // Column 0 is the row's own text, so sub-items are asked for from
                                 // column 1 on; each row then has as many sub-items as columns,
@@ -239,8 +238,7 @@ namespace ListViewEx
                                 {
                                     if (i != 0)
                                     {
-                                        text = textSubItemGetterDelegate(o, i);
-                                        li.SubItems.Add(new ListViewItem.ListViewSubItem(li, text));
+                                        li.SubItems.Add(new ListViewItem.ListViewSubItem(li, textSubItemGetterDelegate(o, i)));
                                     }
                                     i++;
                                 }
@@ -299,18 +297,18 @@ namespace ListViewEx
         public void UpdateParentCheckStatusForItem(ListViewItem listItem, int checkValue)
         {
             listView.BeginUpdate();
-            ListViewExGroup currentGw = (ListViewExGroup)listItem.Tag;
-            Object parentItem = currentGw.Parent;
+            ListViewExGroup currentGroup = (ListViewExGroup)listItem.Tag;
+            Object parentItem = currentGroup.Parent;
             while (parentItem != null)
             {
                 ListViewItem pi = (ListViewItem)parentItem;
-                ListViewExGroup theGwParent = (ListViewExGroup)pi.Tag;
-                if (theGwParent.GroupDisplayCheckBox)
+                ListViewExGroup parentGroup = (ListViewExGroup)pi.Tag;
+                if (parentGroup.GroupDisplayCheckBox)
                 {
-                    theGwParent.Checked = checkValue;
+                    parentGroup.Checked = checkValue;
                     
                 }
-                parentItem = theGwParent.Parent;
+                parentItem = parentGroup.Parent;
             }
             listView.EndUpdate();
             listView.Refresh();
@@ -364,14 +362,12 @@ namespace ListViewEx
                     li.Tag = g;
                     if (textSubItemGetterDelegate != null)
                     {
-                        string text = "";
                         int i=0;
                         foreach (ColumnHeader ch in listViewExColumnCollection)
                         {
                             if (i != 0)
                             {
-                                text = textSubItemGetterDelegate(o, i);
-                                li.SubItems.Add(new ListViewItem.ListViewSubItem(li, text));
+                                li.SubItems.Add(new ListViewItem.ListViewSubItem(li, textSubItemGetterDelegate(o, i)));
                             }
                             i++;
                         }
@@ -415,7 +411,7 @@ namespace ListViewEx
                     }
 
                     //获取列头的句柄
-                    IntPtr hHeader = (IntPtr)Win32.SendMessage(listView.Handle, Win32.LVM_GETHEADER, IntPtr.Zero, IntPtr.Zero);
+                    IntPtr hHeader = Win32.SendMessage(listView.Handle, Win32.LVM_GETHEADER, IntPtr.Zero, IntPtr.Zero);
                     //获取列头风格  
                     int dw = 0;
                     // Sending LVM_GETHEADER through listView.Handle forces the native list to be
@@ -443,15 +439,15 @@ namespace ListViewEx
 
                     // The header is subclassed once: on a later assignment its procedure is
                     // already WindowProc, which must not become its own previous procedure.
-                    if (newWndowProc == null)
+                    if (newWindowProc == null)
                     {
                         defWndProc = Win32.GetWindowLong(hHeader, Win32.GWL_WNDPROC);
-                        oldWndowProc = Marshal.GetDelegateForFunctionPointer((IntPtr)defWndProc, typeof(WindowProcDelegate)) as WindowProcDelegate;
+                        oldWindowProc = Marshal.GetDelegateForFunctionPointer((IntPtr)defWndProc, typeof(WindowProcDelegate)) as WindowProcDelegate;
                         // The delegate is kept in a field so the garbage collector does not collect
                         // it while native code still calls through its pointer.
-                        newWndowProc = new WindowProcDelegate(WindowProc);
+                        newWindowProc = new WindowProcDelegate(WindowProc);
 
-                        IntPtr newWndProcPtr = Marshal.GetFunctionPointerForDelegate(newWndowProc);
+                        IntPtr newWndProcPtr = Marshal.GetFunctionPointerForDelegate(newWindowProc);
                         Win32.SetWindowLong(hHeader, Win32.GWL_WNDPROC, newWndProcPtr);
                     }
                 }
@@ -468,10 +464,10 @@ namespace ListViewEx
             ExpandAll();
             foreach (ListViewItem li in listView.Items)
             {
-                ListViewExGroup gw = (ListViewExGroup)li.Tag;
-                if (gw.GroupDisplayCheckBox)
+                ListViewExGroup group = (ListViewExGroup)li.Tag;
+                if (group.GroupDisplayCheckBox)
                 {
-                    gw.Checked = iSelect;
+                    group.Checked = iSelect;
                     if (iSelect == 0)
                     {
                         li.Checked = false;
@@ -484,7 +480,7 @@ namespace ListViewEx
                     {
                         // The host is told about each change with the row, and can keep its data
                         // in step.
-                        checkBoxStateSetterDelegate(this, gw.UserData, gw.Checked, li);
+                        checkBoxStateSetterDelegate(this, group.UserData, group.Checked, li);
                     }
                 }
             }
@@ -549,7 +545,7 @@ namespace ListViewEx
                     nIndex = nIndex + 1;
                 }
             }
-            return oldWndowProc(hwnd, uMsg, wParam, lParam);
+            return oldWindowProc(hwnd, uMsg, wParam, lParam);
         }
 
         private void listView_DrawColumnHeader(object sender, DrawListViewColumnHeaderEventArgs e)
@@ -576,13 +572,13 @@ namespace ListViewEx
 
             // Retrieve the item.
             ListViewItem item = e.Item;
-            ListViewExGroup GongPai = (ListViewExGroup)item.Tag;
+            ListViewExGroup group = (ListViewExGroup)item.Tag;
             int nNumOfChild = 0;
             // Children are fetched on every paint just to decide whether to draw the arrow, so the
             // child callback runs once per drawn row.
             if (haveChildGetterDelegate != null && childGetterDelegate != null)
             {
-                ArrayList childs = childGetterDelegate(GongPai.UserData);
+                ArrayList childs = childGetterDelegate(group.UserData);
                 if (childs != null)
                 {
                     nNumOfChild = childs.Count;
@@ -590,15 +586,15 @@ namespace ListViewEx
             }
 
             // Rows whose Tag is not a ListViewExGroup are not drawn beyond the background.
-            if (GongPai != null)
+            if (group != null)
             {
                 #region 画出"+""-"
 
-                if (GongPai.Collapsed)
+                if (group.Collapsed)
                 {
                     // The arrow square is one row height wide, indented by depth; images 2 and 3
                     // are the closed and open arrows.
-                    Rectangle ButtonRect = new Rectangle(e.Bounds.X + SHIFT_LEFT_FACTOR * GongPai.TreeColumnOrder, e.Bounds.Y, e.Bounds.Height, e.Bounds.Height);
+                    Rectangle ButtonRect = new Rectangle(e.Bounds.X + SHIFT_LEFT_FACTOR * group.TreeColumnOrder, e.Bounds.Y, e.Bounds.Height, e.Bounds.Height);
                     if (nNumOfChild > 0)
                     {
                         e.Graphics.DrawImage(imageList1.Images[2], ButtonRect);
@@ -606,7 +602,7 @@ namespace ListViewEx
                 }
                 else
                 {
-                    Rectangle ButtonRect = new Rectangle(e.Bounds.X + SHIFT_LEFT_FACTOR * GongPai.TreeColumnOrder, e.Bounds.Y, e.Bounds.Height, e.Bounds.Height);
+                    Rectangle ButtonRect = new Rectangle(e.Bounds.X + SHIFT_LEFT_FACTOR * group.TreeColumnOrder, e.Bounds.Y, e.Bounds.Height, e.Bounds.Height);
                     if (nNumOfChild > 0)
                     {
                         e.Graphics.DrawImage(imageList1.Images[3], ButtonRect);
@@ -618,16 +614,16 @@ namespace ListViewEx
                 #endregion
 
                 #region 画出CheckBox
-                if (GongPai.GroupDisplayCheckBox)
+                if (group.GroupDisplayCheckBox)
                 {
-                    Rectangle CheckBoxRec = new Rectangle(e.Bounds.X + nXOffset + SHIFT_LEFT_FACTOR * GongPai.TreeColumnOrder, e.Bounds.Y, e.Bounds.Height, e.Bounds.Height);
-                    if (GongPai.Checked == 1)
+                    Rectangle CheckBoxRec = new Rectangle(e.Bounds.X + nXOffset + SHIFT_LEFT_FACTOR * group.TreeColumnOrder, e.Bounds.Y, e.Bounds.Height, e.Bounds.Height);
+                    if (group.Checked == 1)
                     {
                         // The checkbox is drawn 10 pixels down inside the row.
                         CheckBoxRenderer.DrawCheckBox(e.Graphics, new Point(CheckBoxRec.X, CheckBoxRec.Y+10), System.Windows.Forms.VisualStyles.CheckBoxState.CheckedNormal);
                         item.Checked = true;
                     }
-                    else if (GongPai.Checked == -1)
+                    else if (group.Checked == -1)
                     {
                         CheckBoxRenderer.DrawCheckBox(e.Graphics, new Point(CheckBoxRec.X, CheckBoxRec.Y+10), System.Windows.Forms.VisualStyles.CheckBoxState.MixedNormal);
                         // A mixed state of -1 also marks the item checked, so only 0 counts as
@@ -648,10 +644,10 @@ namespace ListViewEx
                 #region 画出图标
 
                 // The icon square is 5 pixels smaller than the row and sits 2 pixels down.
-                Rectangle IconRec = new Rectangle(e.Bounds.X + nXOffset + SHIFT_LEFT_FACTOR * GongPai.TreeColumnOrder, e.Bounds.Y + 2, e.Bounds.Height-5, e.Bounds.Height-5);
+                Rectangle IconRec = new Rectangle(e.Bounds.X + nXOffset + SHIFT_LEFT_FACTOR * group.TreeColumnOrder, e.Bounds.Y + 2, e.Bounds.Height-5, e.Bounds.Height-5);
                 if(indexOfEditingItem != item.Index)
                 {
-                    e.Graphics.DrawImage(listViewExImageList.Images[GongPai.GroupIconIndex], IconRec);
+                    e.Graphics.DrawImage(listViewExImageList.Images[group.GroupIconIndex], IconRec);
                 }
                 nXOffset = nXOffset + IconRec.Width;
 
@@ -659,7 +655,7 @@ namespace ListViewEx
 
                 #region 画出文本
 
-                Rectangle TextRectangle = new Rectangle(e.Bounds.X + nXOffset + 5 + SHIFT_LEFT_FACTOR * GongPai.TreeColumnOrder, e.Bounds.Y+5, e.Bounds.Width, e.Bounds.Height);
+                Rectangle TextRectangle = new Rectangle(e.Bounds.X + nXOffset + 5 + SHIFT_LEFT_FACTOR * group.TreeColumnOrder, e.Bounds.Y+5, e.Bounds.Width, e.Bounds.Height);
                 Brush TextBrush = Brushes.Black;
                 // Draw the text if the item is not in edit mode.
                 // Draw the background and focus rectangle for a selected item.
@@ -716,36 +712,36 @@ namespace ListViewEx
             if (info.Item != null)
             {
                 ListViewItem item = info.Item;
-                ListViewExGroup GongPai = (ListViewExGroup)item.Tag;
+                ListViewExGroup group = (ListViewExGroup)item.Tag;
                 // 设置复选框
-                if (GongPai.GroupDisplayCheckBox)
+                if (group.GroupDisplayCheckBox)
                 {
                     // The click box starts one row height in, where drawing puts the checkbox.
-                    Rectangle CheckBoxRec = new Rectangle(info.Item.Bounds.X + info.Item.Bounds.Height + SHIFT_LEFT_FACTOR * GongPai.TreeColumnOrder, info.Item.Bounds.Y, info.Item.Bounds.Height, info.Item.Bounds.Height);
+                    Rectangle CheckBoxRec = new Rectangle(info.Item.Bounds.X + info.Item.Bounds.Height + SHIFT_LEFT_FACTOR * group.TreeColumnOrder, info.Item.Bounds.Y, info.Item.Bounds.Height, info.Item.Bounds.Height);
                     if (CheckBoxRec.Contains(e.Location))
                     {
                         // Clicking a checked box clears it; clicking an unchecked or mixed box
                         // checks it.
-                        if (GongPai.Checked == 1)
+                        if (group.Checked == 1)
                         {
                             item.Checked = false;
-                            GongPai.Checked = 0;
+                            group.Checked = 0;
                         }
                         else
                         {
                             item.Checked = true;
-                            GongPai.Checked = 1;
+                            group.Checked = 1;
                         }
                         if (checkBoxStateSetterDelegate != null)
                         {
-                            checkBoxStateSetterDelegate(this, GongPai.UserData, GongPai.Checked, item);
+                            checkBoxStateSetterDelegate(this, group.UserData, group.Checked, item);
                             // Children are updated only when the node is open, since closed nodes
                             // have no child rows.
-                            if (!GongPai.Collapsed)
+                            if (!group.Collapsed)
                             {
                                 // The range covers every row below this one, open grandchildren
                                 // included; propagateSelectionForChild steps from child to child.
-                                propagateSelectionForChild(item.Index + 1, item.Index + WholeChildNodes(item.Index), GongPai.Checked);
+                                propagateSelectionForChild(item.Index + 1, item.Index + WholeChildNodes(item.Index), group.Checked);
                             }
                         }
                         // A click on the checkbox does not also toggle expansion.
@@ -754,7 +750,7 @@ namespace ListViewEx
                 }
 
                 // 如果是点击树结构中的"+""-"图标，则展开或收缩本节点，下面为该节点设置选中标志
-                Rectangle ButtonRect = new Rectangle(info.Item.Bounds.X + SHIFT_LEFT_FACTOR * GongPai.TreeColumnOrder, info.Item.Bounds.Y, info.Item.Bounds.Height, info.Item.Bounds.Height);
+                Rectangle ButtonRect = new Rectangle(info.Item.Bounds.X + SHIFT_LEFT_FACTOR * group.TreeColumnOrder, info.Item.Bounds.Y, info.Item.Bounds.Height, info.Item.Bounds.Height);
                 // Only a click on the arrow square selects the row and toggles it; clicks
                 // elsewhere leave expand state alone.
                 if (ButtonRect.Contains(e.Location))
@@ -767,22 +763,22 @@ namespace ListViewEx
             if (detailSelection && listView.SelectedItems.Count > 0)
             {
                 ListViewItem selectedLi = listView.SelectedItems[0];
-                ListViewExGroup gongpai = (ListViewExGroup)selectedLi.Tag;
-                if (gongpai != null)
+                ListViewExGroup selectedGroup = (ListViewExGroup)selectedLi.Tag;
+                if (selectedGroup != null)
                 {
-                    if (gongpai.Collapsed)
+                    if (selectedGroup.Collapsed)
                     {
                         if (haveChildGetterDelegate != null)
                         {
-                            gongpai.Collapsed = !haveChildGetterDelegate(gongpai.UserData);
-                            if (childGetterDelegate != null && !gongpai.Collapsed)
+                            selectedGroup.Collapsed = !haveChildGetterDelegate(selectedGroup.UserData);
+                            if (childGetterDelegate != null && !selectedGroup.Collapsed)
                             {
-                                ArrayList childs = childGetterDelegate(gongpai.UserData);
+                                ArrayList childs = childGetterDelegate(selectedGroup.UserData);
                                 if (childs == null)
                                 {
                                     return;
                                 }
-                                gongpai.NumberOfChilds = childs.Count;
+                                selectedGroup.NumberOfChilds = childs.Count;
                                 // Children go right below the selected row, in the order the
                                 // callback returns them; they are not expanded further.
                                 int nItemPosition = listView.SelectedIndices[0]+1;
@@ -791,7 +787,7 @@ namespace ListViewEx
                                     ListViewExGroup g = new ListViewExGroup();
                                     g.UserData = o;
                                     g.Collapsed = true;
-                                    g.TreeColumnOrder = gongpai.TreeColumnOrder + 1;
+                                    g.TreeColumnOrder = selectedGroup.TreeColumnOrder + 1;
                                     g.NumberOfChilds = 0;
                                     g.Parent = selectedLi;
                                     if (textGetterDelegate != null)
@@ -815,14 +811,12 @@ namespace ListViewEx
                                     li.Tag = g;
                                     if (textSubItemGetterDelegate != null)
                                     {
-                                        string text = "";
                                         int i = 0;
                                         foreach (ColumnHeader ch in listViewExColumnCollection)
                                         {
                                             if (i != 0)
                                             {
-                                                text = textSubItemGetterDelegate(o, i);
-                                                li.SubItems.Add(new ListViewItem.ListViewSubItem(li, text));
+                                                li.SubItems.Add(new ListViewItem.ListViewSubItem(li, textSubItemGetterDelegate(o, i)));
                                             }
                                             i++;
                                         }
@@ -838,7 +832,7 @@ namespace ListViewEx
                         // reads them.
                         int nItemCount = WholeChildNodes(listView.SelectedIndices[0]);
                         listView.BeginUpdate();
-                        gongpai.Collapsed = true;
+                        selectedGroup.Collapsed = true;
                         int nItemPosition = listView.SelectedIndices[0] + 1;
                         for (int i = 0; i < nItemCount; i++)
                         {
@@ -846,7 +840,7 @@ namespace ListViewEx
                             // shift up.
                             listView.Items.RemoveAt(nItemPosition);
                         }
-                        gongpai.NumberOfChilds = 0;
+                        selectedGroup.NumberOfChilds = 0;
 
                         listView.EndUpdate();
                     }
@@ -865,10 +859,10 @@ namespace ListViewEx
             for (int i = start; i <= end; i += 1 + WholeChildNodes(i))
             {
                 ListViewItem childItem = listView.Items[i];
-                ListViewExGroup childGw = (ListViewExGroup)childItem.Tag;
-                if (childGw.GroupDisplayCheckBox && checkBoxStateSetterDelegate != null)
+                ListViewExGroup childGroup = (ListViewExGroup)childItem.Tag;
+                if (childGroup.GroupDisplayCheckBox && checkBoxStateSetterDelegate != null)
                 {
-                    checkBoxStateSetterDelegate(this, childGw.UserData, Checked, childItem);
+                    checkBoxStateSetterDelegate(this, childGroup.UserData, Checked, childItem);
                     if (Checked == 0)
                     {
                         childItem.Checked = false;
@@ -877,9 +871,9 @@ namespace ListViewEx
                     {
                         childItem.Checked = true;
                     }
-                    childGw.Checked = Checked;
+                    childGroup.Checked = Checked;
 
-                    if (childGw.NumberOfChilds > 0 && !childGw.Collapsed)
+                    if (childGroup.NumberOfChilds > 0 && !childGroup.Collapsed)
                     {
                         propagateSelectionForChild(childItem.Index + 1, childItem.Index + WholeChildNodes(childItem.Index), Checked);
                     }
@@ -898,13 +892,13 @@ namespace ListViewEx
             // moving on. Example: a root with two children, the first open with three children,
             // gives 3 + 0 + 2 = 5 rows.
             ListViewItem li = listView.Items[nRootIndex];
-            ListViewExGroup gw = (ListViewExGroup)li.Tag;
+            ListViewExGroup group = (ListViewExGroup)li.Tag;
             int nChildCounts = 0;
-            for (int i = 1; i <= gw.NumberOfChilds; i++)
+            for (int i = 1; i <= group.NumberOfChilds; i++)
             {
                 nChildCounts = nChildCounts + WholeChildNodes(nRootIndex + nChildCounts + i);
             }
-            nChildCounts = nChildCounts + gw.NumberOfChilds;
+            nChildCounts = nChildCounts + group.NumberOfChilds;
             return nChildCounts;
         }
         /// <summary>
