@@ -6,8 +6,8 @@ using System;
 [System.AttributeUsage(AttributeTargets.Assembly, AllowMultiple = false)]
 public sealed class DRAppcastURLAttribute: Attribute
 {
-    protected string m_appcast;
-    protected Guid instanceGUID;
+    private string m_appcast;
+    private Guid instanceGUID;
 
     public DRAppcastURLAttribute(string appcastURL)
     {

@@ -32,17 +32,17 @@ class DRLog
     {
         try
         {
-            string sydLogDir = System.IO.Path.Combine(Module1.DRAppDataDirectory(), @"RalleNia\Logs");
-            if (!Directory.Exists(sydLogDir))
+            string logDir = System.IO.Path.Combine(Module1.DRAppDataDirectory(), @"RalleNia\Logs");
+            if (!Directory.Exists(logDir))
             {
-                Directory.CreateDirectory(sydLogDir);
+                Directory.CreateDirectory(logDir);
             }
-            string sydLogName = sydLogDir + @"\" + appName + ".1.log";
+            string logName = logDir + @"\" + appName + ".1.log";
             // Rotates the files, so .1 becomes .2 and so on up to .5. The oldest file is removed
             // first so that no File.Move hits an existing target.
-            if (File.Exists(sydLogName))
+            if (File.Exists(logName))
             {
-                string lastLog = sydLogDir + @"\" + appName + ".5.log";
+                string lastLog = logDir + @"\" + appName + ".5.log";
                 if (File.Exists(lastLog))
                 {
                     File.Delete(lastLog);
@@ -51,17 +51,17 @@ class DRLog
                 // would collide with the next file before it had moved.
                 for (int i = 4; i > 0; --i)
                 {
-                    string oldLog = string.Format(@"{0}\{1}.{2}.log", sydLogDir, appName, i.ToString());
+                    string oldLog = string.Format(@"{0}\{1}.{2}.log", logDir, appName, i);
                     if (File.Exists(oldLog))
                     {
-                        string newLog = string.Format(@"{0}\{1}.{2}.log", sydLogDir, appName, (i + 1).ToString());
+                        string newLog = string.Format(@"{0}\{1}.{2}.log", logDir, appName, i + 1);
                         File.Move(oldLog, newLog);
                     }
                 }
             }
             // FileMode.Create truncates the file. FileShare.ReadWrite lets other processes read
             // the log while it is open.
-            fileStream = new FileStream(sydLogName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
+            fileStream = new FileStream(logName, FileMode.Create, FileAccess.ReadWrite, FileShare.ReadWrite);
             // UTF-16 little-endian. GetBytes adds no byte-order mark.
             UnicodeEncoding encoding = new UnicodeEncoding();
             DateTime timeNow = DateTime.Now;
