@@ -30,15 +30,11 @@ class DRPrefItem
         }
         foreach (DRPrefItem curUser in PrefItem.avidUserArray)
         {
-            DRPrefItem NewAvidUser;
-            NewAvidUser = new DRPrefItem(curUser);
-            avidUserArray.Add(NewAvidUser);
+            avidUserArray.Add(new DRPrefItem(curUser));
         }
         foreach (DRPrefItem curUser in PrefItem.symphonyUserArray)
         {
-            DRPrefItem NewAvidUser;
-            NewAvidUser = new DRPrefItem(curUser);
-            symphonyUserArray.Add(NewAvidUser);
+            symphonyUserArray.Add(new DRPrefItem(curUser));
         }
     }
     public DRPrefItem(string sPrefItemTitle, int nPrefItemIconIndex, string sPrefItemUniqueID, int iPrefItemSelected)
@@ -183,20 +179,15 @@ class DRPrefItem
                 string userDirPath = avidUserDirList[index];
                 string userName = Path.GetFileName(userDirPath);
                 // The ID is the prefix plus the folder name, and each user starts ticked (1).
-                prefItem = new DRPrefItem(userName, 0, "avidUser" + userName, (int)1);
+                prefItem = new DRPrefItem(userName, 0, "avidUser" + userName, 1);
                 // Five candidate files per user. None is checked for existence here.
                 // GetAllFilePaths returns them as listed.
-                string settingsPath1 = userDirPath + @"\" + userName + " Settings.avs";
-                prefItem.filePathArray.Add(settingsPath1);
-                string settingsPath2 = userDirPath + @"\" + userName + " Settings.xml";
-                prefItem.filePathArray.Add(settingsPath2);
-                string settingsPath3 = userDirPath + @"\" + userName + ".ave";
-                prefItem.filePathArray.Add(settingsPath3);
-                string settingsPath4 = Path.Combine(userDirPath, @"MediaTool.avb");
-                prefItem.filePathArray.Add(settingsPath4);
+                prefItem.filePathArray.Add(userDirPath + @"\" + userName + " Settings.avs");
+                prefItem.filePathArray.Add(userDirPath + @"\" + userName + " Settings.xml");
+                prefItem.filePathArray.Add(userDirPath + @"\" + userName + ".ave");
+                prefItem.filePathArray.Add(Path.Combine(userDirPath, @"MediaTool.avb"));
                 
-                string settingsPath5 = Path.Combine(userDirPath, @"MCState");
-                prefItem.filePathArray.Add(settingsPath5);
+                prefItem.filePathArray.Add(Path.Combine(userDirPath, @"MCState"));
                 
                 // Set directly instead of through SetParent. The parent is this item, not the
                 // DRApp.
@@ -235,7 +226,7 @@ class DRPrefItem
             {
                 userString = "avid";
             }
-            prefItem = new DRPrefItem(userName, 0, userString + "User" + userName, (int)1);
+            prefItem = new DRPrefItem(userName, 0, userString + "User" + userName, 1);
             prefItem.AddPrefFilePath(relativePath + @"\" + userName + @"\" + userName + " Settings.avs");
             prefItem.AddPrefFilePath(relativePath + @"\" + userName + @"\" + userName + " Settings.xml");
             prefItem.AddPrefFilePath(relativePath + @"\" + userName + @"\" + userName + ".ave");
@@ -282,18 +273,13 @@ class DRPrefItem
 			{
 				string userDirPath = SymphonyUserDirList[index];
 				string userName = Path.GetFileName(userDirPath);
-				prefItem = new DRPrefItem(userName, 0, "symphonyUser" + userName, (int)1);
-				string settingsPath1 = userDirPath + @"\" + userName + " Settings.avs";
-				prefItem.filePathArray.Add(settingsPath1);
-				string settingsPath2 = userDirPath + @"\" + userName + " Settings.xml";
-				prefItem.filePathArray.Add(settingsPath2);
-                string settingsPath3 = userDirPath + @"\" + userName + ".ave";
-				prefItem.filePathArray.Add(settingsPath3);
-                string settingsPath4 = Path.Combine(userDirPath, @"MediaTool.avb");
-				prefItem.filePathArray.Add(settingsPath4);
+				prefItem = new DRPrefItem(userName, 0, "symphonyUser" + userName, 1);
+				prefItem.filePathArray.Add(userDirPath + @"\" + userName + " Settings.avs");
+				prefItem.filePathArray.Add(userDirPath + @"\" + userName + " Settings.xml");
+				prefItem.filePathArray.Add(userDirPath + @"\" + userName + ".ave");
+				prefItem.filePathArray.Add(Path.Combine(userDirPath, @"MediaTool.avb"));
                 
-                string settingsPath5 = Path.Combine(userDirPath, @"MCState");
-				prefItem.filePathArray.Add(settingsPath5);
+				prefItem.filePathArray.Add(Path.Combine(userDirPath, @"MCState"));
                 
                 prefItem.parent = this;
                 symphonyUserArray.Add(prefItem);
