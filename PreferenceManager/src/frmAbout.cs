@@ -129,7 +129,7 @@ public class frmAbout : System.Windows.Forms.Form
 			}
 			lblAppName.Text = lib.GetName().Name;
 			// This product version can differ from the assembly version that DRLog writes.
-			lblVersion.Text = Application.ProductVersion.ToString();
+			lblVersion.Text = Application.ProductVersion;
 		}
 		catch(Exception)
 		{

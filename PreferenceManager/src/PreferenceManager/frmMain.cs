@@ -39,7 +39,6 @@ namespace PreferenceManager
 		string backUpDir;
 		string userDir;
 		string backupUserDir;
-		string tempExtractionDir;
 		private System.Windows.Forms.Button buttonAction;
 		private System.Windows.Forms.TabControl tabControlMain;
 		private System.Windows.Forms.TabPage tabPageTrash;
@@ -1048,10 +1047,9 @@ namespace PreferenceManager
 					System.IO.Directory.CreateDirectory (tempDir);
 				}
 				
-				string newFilename = filename;
 				// Profile paths are stored under the neutral "user" name, so a backup made by one
 				// account can be restored into another.
-				newFilename = filename.Replace (userDir, backupUserDir);
+				string newFilename = filename.Replace (userDir, backupUserDir);
 				
 				string[] filenameParts = newFilename.Split (@"\/".ToCharArray());
 				
@@ -1095,9 +1093,6 @@ namespace PreferenceManager
 				AVID_USERS_LOCATION = "Files/Users/Public/Documents/Avid Symphony/Avid Users/";
 			}
 			
-			string []separators = new string [1];
-			separators [0] = "/";
-			
 			using (ZipFile zip = new ZipFile (zipfilename))
 			foreach (ZipEntry zipEntry in zip.Entries)
 			{
@@ -1107,12 +1102,12 @@ namespace PreferenceManager
 				{
 					filepath = zipEntry.FileName.Substring (AVID_USERS_LOCATION.Length);
 										
-					string [] rargs = filepath.Split (separators [0].ToCharArray ());
+					string [] pathParts = filepath.Split ('/');
 					
 					// An entry equal to the folder itself gives an empty remainder and is skipped.
-					if (filepath.Length > 0 && rargs.Length > 0 && !usersInZip.Contains (rargs [0]))
+					if (filepath.Length > 0 && pathParts.Length > 0 && !usersInZip.Contains (pathParts [0]))
 					{
-						userName = rargs [0];
+						userName = pathParts [0];
 
 						Log.Append (string.Format ("Found user {0}...", userName));
 						usersInZip.Add(userName);
@@ -1170,10 +1165,9 @@ namespace PreferenceManager
 			{
 				Log.Append (string.Format ("Restoring file {0} to {1}...", zipfilename, filename));
 			
-				string newFilename = filename;
 				// The user's profile path is swapped for the neutral "user" path and the drive
 				// root is removed, to match how the file was named inside the archive.
-				newFilename = filename.Replace (userDir, backupUserDir);
+				string newFilename = filename.Replace (userDir, backupUserDir);
 				if (System.IO.Path.IsPathRooted (newFilename)) {
 					newFilename = newFilename.Substring (System.IO.Path.GetPathRoot (newFilename).Length);
 				}
@@ -1269,7 +1263,6 @@ namespace PreferenceManager
 			Log.Append (string.Format ("Creating zip file {0} for backup folder {1}...", backupName, dirPath));
 			
 			ZipFile zip = null;
-			Exception saveException = null;
 			
 			try {
 				zip = new ZipFile ();
@@ -1279,8 +1272,7 @@ namespace PreferenceManager
 				zip.Save (preferenceManagerBackupDir + @"\" + backupName + PREFERENCE_MANAGER_BACKUP_FILE_EXTENSION);
 			}
 			catch (Exception exception) {
-				saveException = exception;
-				Log.Append (string.Format("Exception creating zip file {0}", saveException.Message));
+				Log.Append (string.Format("Exception creating zip file {0}", exception.Message));
 				return false;
 			}
 			
@@ -1655,10 +1647,6 @@ namespace PreferenceManager
 			{
 				Log.Append ("Finding apps in backups...");
 			
-				tempFile = "";
-				appName = "";
-				// FindAppsAndPrefsDateAndSize runs at the end, once every backup has its apps.
-				prefName = "";
 				string path = System.IO.Path.GetTempPath();
 		
 				foreach (DRBackup bkup in DRRestoreBackupList)
@@ -1703,18 +1691,18 @@ namespace PreferenceManager
 								reader.Read ();
 								appName = reader.Value;
 								
-								foreach (DRApp app2 in DRRestoreAppList) {
-									if (app2.GetTitle () == appName) {
+								foreach (DRApp templateApp in DRRestoreAppList) {
+									if (templateApp.GetTitle () == appName) {
 										System.Diagnostics.Debug.WriteLine ("0");
-										app = new DRApp (app2);
+										app = new DRApp (templateApp);
 										System.Diagnostics.Debug.WriteLine ("1");
 										
 										bkup.AddApp (app);
 										System.Diagnostics.Debug.WriteLine ("2");
 										prefItems.Clear ();
 										System.Diagnostics.Debug.WriteLine ("3");
-										foreach (DRPrefItem prefItem2 in app.GetPrefItems ()) {
-											prefItems.Add (prefItem2);
+										foreach (DRPrefItem prefItem in app.GetPrefItems ()) {
+											prefItems.Add (prefItem);
 										}
 										app.DeleteAllPrefItems ();
 									}
@@ -1729,14 +1717,14 @@ namespace PreferenceManager
 								reader.Read ();
 								prefName = reader.Value;
 						
-								foreach (DRPrefItem prefItem2 in prefItems) {
-									if (prefItem2.GetTitle () == prefName) {
-										if (prefItem2.GetAvidUsers().Count > 0) {
-											prefItem2.populateAvidUsersWithNames (AvidUsersInZip (bkup.GetPath(), false), @"\Users\Public\Documents\Avid Media Composer\Avid Users", false);
-										} else if (prefItem2.GetSymphonyUsers().Count > 0) {
-											prefItem2.populateAvidUsersWithNames (AvidUsersInZip (bkup.GetPath(), true), @"\Users\Public\Documents\Avid Symphony\Avid Users", true);
+								foreach (DRPrefItem prefItem in prefItems) {
+									if (prefItem.GetTitle () == prefName) {
+										if (prefItem.GetAvidUsers().Count > 0) {
+											prefItem.populateAvidUsersWithNames (AvidUsersInZip (bkup.GetPath(), false), @"\Users\Public\Documents\Avid Media Composer\Avid Users", false);
+										} else if (prefItem.GetSymphonyUsers().Count > 0) {
+											prefItem.populateAvidUsersWithNames (AvidUsersInZip (bkup.GetPath(), true), @"\Users\Public\Documents\Avid Symphony\Avid Users", true);
 										}
-										app.AddPrefItem (prefItem2);
+										app.AddPrefItem (prefItem);
 										break;
 									}
 								}
@@ -1747,6 +1735,7 @@ namespace PreferenceManager
 					System.IO.File.Delete (tempFile);
 				}
 
+				// FindAppsAndPrefsDateAndSize runs at the end, once every backup has its apps.
 				FindAppsAndPrefsDateAndSize ();
 			} catch (Exception exception) {
 				Log.Append (string.Format ("Exception finding applications in backup - {0}", exception.Message));
@@ -1763,8 +1752,7 @@ namespace PreferenceManager
 			try
 			{
 				Log.Append (string.Format ("Getting date and size for {0}...", filename));
-				string newFilename = filename;
-				newFilename = filename.Replace (userDir, backupUserDir);
+				string newFilename = filename.Replace (userDir, backupUserDir);
 				
 				if (System.IO.Path.IsPathRooted (newFilename)) {
 					newFilename = newFilename.Substring (System.IO.Path.GetPathRoot (newFilename).Length);
@@ -1872,7 +1860,7 @@ namespace PreferenceManager
 							fileSize = 0;
 							if (GetFileDateAndSize (bkup.GetPath(), file, ref fileSize, ref fileDate))
 							{
-								prefItemSize += (float)fileSize;
+								prefItemSize += fileSize;
 								if (set) {
 									set = false;
 									prefSetDate = fileDate;
@@ -1970,7 +1958,7 @@ namespace PreferenceManager
 			ZipFile logsZip = null;
 			Log.Flush ();
 			
-			string source, destination = "", destFile;
+			string source, destFile;
 			
 			int i;
 			
@@ -2003,9 +1991,9 @@ namespace PreferenceManager
 				// Success is judged by whether the zip file exists, so a failure that was caught
 				// above is also followed by a message.
 				if (System.IO.File.Exists (destFile)) {
-					MessageBox.Show ("Logs were successfully placed on your Desktop.", "Preference Manager");
+					MessageBox.Show ("Logs were successfully placed on your Desktop.", PREFERENCE_MANAGER_TITLE);
 				} else {
-					MessageBox.Show ("Unable to gather logs.", "Preference Manager");
+					MessageBox.Show ("Unable to gather logs.", PREFERENCE_MANAGER_TITLE);
 				}
 			}
 		}
@@ -2097,22 +2085,22 @@ namespace PreferenceManager
 		{
 			Log.Append (string.Format ("Importing backup {0} to {1}...", filename, preferenceManagerBackupDir));
 			
-			string backupDir = null;
+			string backupFilename = null;
 			newFilename = null;
 			
 			try {
 				// The copy keeps its file name but is made unique in the backups folder so it does
 				// not overwrite a backup that is already there.
-				backupDir = System.IO.Path.Combine (preferenceManagerBackupDir, System.IO.Path.GetFileName (filename));
-				backupDir = Module1.DRUniqueNameForFile (backupDir);
+				backupFilename = System.IO.Path.Combine (preferenceManagerBackupDir, System.IO.Path.GetFileName (filename));
+				backupFilename = Module1.DRUniqueNameForFile (backupFilename);
 				
-				Log.Append (string.Format ("New backup filename {0}", backupDir));
+				Log.Append (string.Format ("New backup filename {0}", backupFilename));
 				
-				newFilename = backupDir;
+				newFilename = backupFilename;
 				
-				return Module1.DRCopyItem(filename, backupDir);
+				return Module1.DRCopyItem(filename, backupFilename);
 			} catch (Exception) {
-				Log.Append (string.Format ("Unable to copy backup from {0} to {1}", filename, backupDir));
+				Log.Append (string.Format ("Unable to copy backup from {0} to {1}", filename, backupFilename));
 			}
 			
 			return false;
@@ -2128,20 +2116,20 @@ namespace PreferenceManager
 			// Checks for updates without user prompting on every launch.
 			Module1.DRCheckForUpdates (false);
 			if (openedFile != null && openedFile.Length > 0) {
-				if (openedFile.EndsWith (@".pmc")) {
+				if (openedFile.EndsWith (PREFERENCE_MANAGER_BACKUP_FILE_EXTENSION)) {
 					Log.Append (string.Format ("User opened file {0}", openedFile));
-					string backupDir;
+					string backupFilename;
 					int numberOfItems = 0;
 					
 					// Imports first and rereads the list, so the backup can be looked up by its
 					// new path in the backups folder.
-					if (importBackup (openedFile, out backupDir)) {
+					if (importBackup (openedFile, out backupFilename)) {
 						ReadPreferenceBackupDirectory ();
 						Log.Append ("Import successful, asking user to confirm restore...");
-						if (MessageBox.Show (string.Format ("Would you like to restore the backup '{0}'?", Path.GetFileNameWithoutExtension (openedFile)), "Preference Manager", MessageBoxButtons.YesNo) == DialogResult.Yes) {
+						if (MessageBox.Show (string.Format ("Would you like to restore the backup '{0}'?", Path.GetFileNameWithoutExtension (openedFile)), PREFERENCE_MANAGER_TITLE, MessageBoxButtons.YesNo) == DialogResult.Yes) {
 							Log.Append ("User confirmed restore - switching to Restore pane");
 							tabControlMain.SelectedIndex = 2;
-							DRBackup restoredBackup = backupWithFilename (new FileInfo (backupDir).FullName);
+							DRBackup restoredBackup = backupWithFilename (new FileInfo (backupFilename).FullName);
 							if (restoredBackup != null) {
 								numberOfItems = 0;
 								if (RestoreSelectedItems (restoredBackup, out numberOfItems))
@@ -2197,7 +2185,7 @@ namespace PreferenceManager
 
 		private void reportABugToolStripMenuItem_Click (object sender, EventArgs e)
 		{
-			string version = Application.ProductVersion.ToString();
+			string version = Application.ProductVersion;
 			version = version.Replace(" ", "%20");
 			
 			System.Diagnostics.Process.Start(string.Format("http://support.vendor.example/prefman/bugreport/?app=pref_man&version={0}&os=win7", version));
